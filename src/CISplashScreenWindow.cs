@@ -38,6 +38,12 @@ namespace Dratavo.Radium.Mac
 			MovableByWindowBackground = true;
 			Level = NSWindowLevel.Normal;
 		}
+		public override void AwakeFromNib()
+		{
+			base.AwakeFromNib();
+			SetToFirstScreen();
+		}
+
 		/// <summary>
 		/// Centers this window on the screen with the lowest screen number
 		/// </summary>

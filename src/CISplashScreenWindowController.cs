@@ -240,6 +240,7 @@ namespace Dratavo.Radium.Mac
         string result = RunningProcessHelper.GetIncompatiblityMessage(EWarningFrequency.ClientStartup, ECompatibilityLevel.Incompatible);
         if (!string.IsNullOrEmpty(result))
         {
+          AppHelper.Invoke(() => AppDelegate.ShowAlert(message + result, NSAlertStyle.Warning), null);
           return true;
         }
       return false;

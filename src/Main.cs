@@ -16,7 +16,6 @@ using Dratavo.ServiceClients.Contracts;
 using Dratavo.Radium;
 using Dratavo.Radium.BugReporting;
 using Dratavo.Radium.Core;
-using Dratavo.Radium.Desktop.Laguna;
 using Dratavo.Radium.Enumerations;
 using Dratavo.Radium.Friends;
 using Dratavo.Radium.Html;
@@ -197,7 +196,7 @@ namespace Dratavo.Radium.Mac
 				}
 				else
 				{
-					Logger.Error("The startup update check failed to complete after 5 seconds.");
+					Logger.Error("The startup update check failed to complete after 10 seconds.");
 					cts.Cancel();
 				}
 
@@ -231,8 +230,8 @@ namespace Dratavo.Radium.Mac
 				ClientUpdater.Instance.ClientUpdating -= ClientUpdater_ClientUpdating;
 				ClientUpdater.Instance.ClientUpdating += ClientUpdater_ClientUpdating;
 
-				// Shuts down when the minor OS version is below 7.
-				if (OSHelper.getMinorOperatingSystemVersion() < 7) {
+				// Shuts down when the minor OS version is below 8.
+				if (OSHelper.getMinorOperatingSystemVersion() < 8) {
 					Logger.Warn("Dratavo cannot run on 10.7 and lower.");
 					ShowAlert("Dratavo is currently only supported on 10.8 or higher.", NSAlertStyle.Warning);
 					Logger.Info("Dratavo is currently only supported on 10.8 or higher.");
@@ -569,6 +568,7 @@ namespace Dratavo.Radium.Mac
 		[Action("About:")]
 		public void About (NSObject sender)
 		{
+			NSApplication.SharedApplication.OrderFrontStandardAboutPanel (sender);
 		}
 		#endregion
 

@@ -66,9 +66,7 @@ namespace Dratavo.Radium.Mac
 			}
 			catch (Exception ex)
 			{
-				// This log text names ReloadDataForRowIndexes, although it is raised by
-				// BoundingRectWithSize.
-				Console.WriteLine("Exception: ReloadDataForRowIndexes() - {0}", ex.Message);
+				Console.WriteLine("Exception: BoundingRectWithSize() - {0}", ex.Message);
 			}
 
             return retRect;

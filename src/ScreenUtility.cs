@@ -2,7 +2,6 @@ using System;
 using System.Net.NetworkInformation;
 
 using MonoMac.AppKit;
-using MonoMac.CoreGraphics;
 using MonoMac.Foundation;
 
 using System.Runtime.InteropServices;

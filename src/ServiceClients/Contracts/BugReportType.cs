@@ -1,0 +1,7 @@
+namespace Dratavo.ServiceClients.Contracts
+{
+	public enum BugReportType
+	{
+		Crash
+	}
+}
