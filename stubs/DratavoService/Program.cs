@@ -74,11 +74,11 @@ namespace Dratavo.Service
 					context.Response.StatusCode = 404;
 				}
 			}
+			Console.WriteLine(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath + " " + context.Response.StatusCode);
 			byte[] body = Encoding.UTF8.GetBytes(text);
 			context.Response.ContentLength64 = body.Length;
 			context.Response.OutputStream.Write(body, 0, body.Length);
 			context.Response.Close();
-			Console.WriteLine(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath + " " + context.Response.StatusCode);
 		}
 	}
 }

@@ -36,11 +36,8 @@ namespace Dratavo.Radium.Html
 {
 	public class HtmlManager : BaseSingleton<HtmlManager>
 	{
-		public bool? DevMode { get; private set; }
-
 		public void Initialize(bool? devMode)
 		{
-			DevMode = devMode;
 			Logger.Info("HtmlManager initialized.", new { DevMode = devMode });
 		}
 

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net.Http;
 using System.Text;
 using System.Threading;
@@ -19,9 +20,10 @@ namespace Dratavo.Radium.Networking
 		{
 			try
 			{
-				using (var response = _client.GetAsync(ServiceConstants.ServiceHost + path, token).Result)
+				using (var response = _client.Send(new HttpRequestMessage(HttpMethod.Get, ServiceConstants.ServiceHost + path), token))
+				using (var reader = new StreamReader(response.Content.ReadAsStream()))
 				{
-					return response.IsSuccessStatusCode ? response.Content.ReadAsStringAsync().Result : null;
+					return response.IsSuccessStatusCode ? reader.ReadToEnd() : null;
 				}
 			}
 			catch (Exception)
@@ -35,8 +37,11 @@ namespace Dratavo.Radium.Networking
 		/// </summary>
 		public static void Post(string path, string text)
 		{
-			using (var content = new StringContent(text, Encoding.UTF8, "text/plain"))
-			using (var response = _client.PostAsync(ServiceConstants.ServiceHost + path, content).Result)
+			var request = new HttpRequestMessage(HttpMethod.Post, ServiceConstants.ServiceHost + path)
+			{
+				Content = new StringContent(text, Encoding.UTF8, "text/plain")
+			};
+			using (var response = _client.Send(request))
 			{
 				response.EnsureSuccessStatusCode();
 			}
