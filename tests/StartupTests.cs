@@ -90,6 +90,7 @@ namespace Dratavo.Tests
 					Assert.True(interval > 30 || Pump(() => countdowns.Count >= 3 && countdowns[2] != "(30)", 5));
 					Call(splash, "RetryStartupTasks");
 				}
+				Assert.Contains("[Window CISplashScreenWindow] BETA | Version 1.0.0 | (30)", Output);
 				Assert.True(Pump(() => splash.RetryTimerInterval == 120));
 				Assert.Equal("", splash.RetryTimerCountdown);
 				Assert.Contains("(90)", countdowns);

@@ -60,7 +60,8 @@ namespace Dratavo.Radium
 			lock (_tasks)
 			{
 				due = _tasks.Where(t => t.Due <= now).OrderBy(t => t.Order).ToList();
-				due.ForEach(t => t.Due = now + t.Interval);
+				// Kept on its own schedule, so a tick a little early skips nothing.
+				due.ForEach(t => t.Due = t.Due + t.Interval > now ? t.Due + t.Interval : now + t.Interval);
 			}
 			foreach (PeriodicTask task in due.Where(t => t.Condition()))
 			{

@@ -34,7 +34,7 @@ namespace Dratavo.Radium
 		}
 
 		public static string DataPath { get; set; } = Path.Combine(
-			Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ApplicationTitle);
+			Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify), ApplicationTitle);
 
 		public static ELaunchMode LaunchMode { get; private set; }
 

@@ -178,13 +178,13 @@ namespace MonoMac.AppKit
 
 		string Name => "[Window " + GetType().Name + "]";
 
-		/// Prints the window: one line of its fields and buttons, then a line per collection item.
-		internal void Redisplay()
+		/// Prints the window: one line of its fields and buttons, then (items) a line per collection item.
+		internal void Redisplay(bool items = true)
 		{
 			if (!IsVisible)
 				return;
-			var text = Name + " " + string.Join(" | ", Views.Select(Describe).Where(s => s != null));
-			foreach (var view in Views.OfType<NSCollectionView>())
+			var text = Name + " " + string.Join(" | ", Views.Select(Describe).Where(s => !string.IsNullOrEmpty(s)));
+			foreach (var view in Views.OfType<NSCollectionView>().Where(v => items))
 				foreach (var item in view.Content ?? new NSObject[0])
 					text += "\n  " + Describe(item);
 			Console.WriteLine(text);

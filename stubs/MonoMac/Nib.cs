@@ -1,6 +1,7 @@
 // Stand-in for Cocoa's nib loading (Cocoa is not on these machines): makes the objects of an Interface Builder .xib and connects its outlets and actions.
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Drawing;
 using System.Globalization;
 using System.Linq;
@@ -81,6 +82,8 @@ namespace MonoMac.AppKit
 					else if (o is NSMenuItem item)
 						(item.Target, item.Action) = (target, selector);
 				}
+				foreach (var binding in c.Elements("binding"))
+					Bind((NSTextField)o, objects[Text(binding, "destination")], Text(binding, "keyPath"));
 			}
 			foreach (var o in made)
 				o.AwakeFromNib();
@@ -109,6 +112,18 @@ namespace MonoMac.AppKit
 				}
 			})
 			.FirstOrDefault(t => t.GetCustomAttribute<RegisterAttribute>(false)?.Name == name);
+
+		/// A field bound to a property of an object that tells of its changes (a PropertyChanged event) shows its value, and the window's line is printed again.
+		static void Bind(NSTextField field, NSObject source, string key)
+		{
+			source.GetType().GetEvent("PropertyChanged")?.AddEventHandler(source, new PropertyChangedEventHandler((sender, e) =>
+			{
+				if (e.PropertyName != key)
+					return;
+				field.StringValue = source.GetType().GetProperty(key).GetValue(source)?.ToString() ?? "";
+				field.Window?.Redisplay(false);
+			}));
+		}
 
 		/// Sets the property named by the outlet, public or not, on the most derived class that can set it.
 		static void SetOutlet(NSObject o, string name, NSObject value)
