@@ -148,7 +148,6 @@ namespace MonoMac.AppKit
 		public void SetFrameOrigin(PointF origin) => Frame = new RectangleF(origin, Frame.Size);
 		public void MakeKeyWindow() => Show();
 		public void MakeKeyAndOrderFront(NSObject sender) => Show();
-		public void OrderFront(NSObject sender) => Show();
 
 		internal void Show()
 		{

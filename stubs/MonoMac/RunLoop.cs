@@ -266,7 +266,7 @@ namespace MonoMac.AppKit
 			var s = modal;
 			if (s != null && s.Owner != Thread.CurrentThread || !MainLoop.Lines.TryDequeue(out var line))
 				return false;
-			if (!NSEvent.KeyDown(line))
+			if (!NSEvent.KeyDown())
 				return true;
 			if (s != null)
 				s.Window.Type(line);
@@ -304,13 +304,9 @@ namespace MonoMac.AppKit
 		KeyUp = 64, FlagsChanged = 128, OtherMouseDown = 256, OtherMouseUp = 512
 	}
 
-	public enum NSEventType { KeyDown }
-
 	public class NSEvent : NSObject
 	{
 		static readonly List<(NSEventMask Mask, Func<NSEvent, NSEvent> Handler)> local = new List<(NSEventMask, Func<NSEvent, NSEvent>)>();
-		public NSEventType Type { get; private set; }
-		public string Characters { get; private set; }
 
 		public static NSObject AddLocalMonitorForEventsMatchingMask(NSEventMask mask, Func<NSEvent, NSEvent> handler)
 		{
@@ -323,9 +319,9 @@ namespace MonoMac.AppKit
 		public static NSObject AddGlobalMonitorForEventsMatchingMask(NSEventMask mask, Action<NSEvent> handler) => new NSObject();
 
 		/// A typed line as a key-down through the local monitors; false when one of them swallowed it.
-		internal static bool KeyDown(string line)
+		internal static bool KeyDown()
 		{
-			var e = new NSEvent { Type = NSEventType.KeyDown, Characters = line };
+			var e = new NSEvent();
 			(NSEventMask Mask, Func<NSEvent, NSEvent> Handler)[] all;
 			lock (local)
 				all = local.ToArray();
