@@ -93,7 +93,7 @@ namespace Dratavo.Tests
 			Call(typeof(AppDelegate), "PrepareShutdown");
 			AssertInOrder(Output, "PrepareShutdown", "CoreManager shut down.", "AudioManager disposed.",
 				"CoreManager saved to disk. { Force = True }", "FriendsManager shut down.");
-			string saved = File.ReadAllText(Path.Combine(RadiumApp.DataPath, "Global.settings"));
+			string saved = SavedSettings;
 			Assert.Contains("<IsFirstRun>false</IsFirstRun>", saved);
 			Assert.Contains("<LastClientVersion>1.0.0</LastClientVersion>", saved);
 		}

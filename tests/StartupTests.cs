@@ -16,9 +16,17 @@ namespace Dratavo.Tests
 {
 	public class StartupTests : TestBase
 	{
-		private static CISplashScreenWindowController Splash()
+		/// <summary>
+		/// The next splash runs the startup tasks again, as the first one of a process does.
+		/// </summary>
+		private static void ForgetStartup()
 		{
 			typeof(CStartupManager).GetProperty("IsInitialized").SetValue(null, false);
+		}
+
+		private static CISplashScreenWindowController Splash()
+		{
+			ForgetStartup();
 			var splash = new CISplashScreenWindowController(new AppDelegate());
 			splash.Window.MakeKeyWindow();
 			return splash;
@@ -28,7 +36,7 @@ namespace Dratavo.Tests
 		public void LaunchPassesTheStartupTasksAndEndsInChat()
 		{
 			Init();
-			typeof(CStartupManager).GetProperty("IsInitialized").SetValue(null, false);
+			ForgetStartup();
 			AppDelegate.IsStarted = false;
 			var app = new AppDelegate();
 			NSApplication.SharedApplication.Delegate = app;

@@ -58,6 +58,14 @@ namespace Dratavo.Tests
 			get { return _output.ToString(); }
 		}
 
+		/// <summary>
+		/// Global.settings as saved in the data folder.
+		/// </summary>
+		protected static string SavedSettings
+		{
+			get { return File.ReadAllText(Path.Combine(RadiumApp.DataPath, "Global.settings")); }
+		}
+
 		protected static GlobalSettings Settings
 		{
 			get { return GlobalSettings.Instance; }

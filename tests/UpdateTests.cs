@@ -25,7 +25,7 @@ namespace Dratavo.Tests
 				app.DidFinishLaunching(null);
 				Assert.True(app.AppUpdateDetected);
 				Assert.Equal(new[] { "/first", "/second" }, Settings.PreviousStartupArgs);
-				Assert.Contains("<string>/second</string>", File.ReadAllText(Path.Combine(RadiumApp.DataPath, "Global.settings")));
+				Assert.Contains("<string>/second</string>", SavedSettings);
 				AssertInOrder(Output, "Client update available.", "PrepareShutdown", "App Update Detected", "Starting Shutdown");
 				Assert.DoesNotContain("StartupArg:", Output);
 				Assert.DoesNotContain("[Window CISplashScreenWindow]", Output);
@@ -71,7 +71,7 @@ namespace Dratavo.Tests
 			AssertInOrder(Output, "StartupArg: /a", "StartupArg: /b", "StartupArg: /c");
 			Assert.Empty(Settings.PreviousStartupArgs);
 			Assert.Equal(new[] { "/a" }, CoreManager.StartupArgs);
-			Assert.Contains("<PreviousStartupArgs />", File.ReadAllText(Path.Combine(RadiumApp.DataPath, "Global.settings")));
+			Assert.Contains("<PreviousStartupArgs />", SavedSettings);
 		}
 	}
 }
