@@ -93,6 +93,9 @@ namespace Dratavo.Radium.Mac
 			WillChangeValue("ItsSuccess");
 			ItsSuccess = true;
 			DidChangeValue("ItsSuccess");
+			WillChangeValue("ItsFail");
+			ItsFail = false;
+			DidChangeValue("ItsFail");
 		}
 
 		/// <summary>
@@ -104,6 +107,9 @@ namespace Dratavo.Radium.Mac
 			WillChangeValue("ItsFail");
 			ItsFail = true;
 			DidChangeValue("ItsFail");
+			WillChangeValue("ItsSuccess");
+			ItsSuccess = false;
+			DidChangeValue("ItsSuccess");
 		}
 		#endregion
 		#region IBOutlets

@@ -10,7 +10,8 @@ namespace Dratavo.Radium.Mac
   {
    static NSTimer _closeFadeTimer = null;
    static NSTimer _showFadeTimer = null;
-   static NSWindow _fadeWindow = null;
+   static NSWindow _showFadeWindow = null;
+   static NSWindow _closeFadeWindow = null;
 
    /// <summary>
    /// Centers a NSWindow horizontally in NSScreen.MainScreen, placing it in the upper part of the screen
@@ -53,9 +54,15 @@ namespace Dratavo.Radium.Mac
    /// <param name="window">Window to animate in</param>
    public static void FadeShowWindow(NSWindow window)
    {
-     // Only one fade window is tracked; starting another fade redirects any running timer to the
-     // new window.
-     _fadeWindow = window;
+     // Only one fade-in window is tracked; starting another fade-in redirects its running timer
+     // to the new window.
+     _showFadeWindow = window;
+     // A running fade-out of the same window stops, so the two don't undo each other.
+     if (null != _closeFadeTimer && window == _closeFadeWindow)
+     {
+       _closeFadeTimer.Invalidate();
+       _closeFadeTimer = null;
+     }
 
      /** Check to see, if animation timer was spawned. If not, create and keep calling this method
      * until window is fully opaque.
@@ -64,7 +71,7 @@ namespace Dratavo.Radium.Mac
      {
        // About 30 frames a second; each tick adds 0.1, so a fade from 0 takes roughly ten ticks.
        _showFadeTimer = NSTimer.CreateRepeatingScheduledTimer(TimeSpan.FromMilliseconds(32),
-         () => CIWindowUtility.FadeShowWindow(_fadeWindow));
+         () => CIWindowUtility.FadeShowWindow(_showFadeWindow));
      }
 
      // Alpha is not reset first, so a window already at 1 stops after one tick.
@@ -84,7 +91,13 @@ namespace Dratavo.Radium.Mac
    /// <param name="window">Window to animate out</param>
    public static void FadeCloseWindow(NSWindow window)
    {
-     _fadeWindow = window;
+     _closeFadeWindow = window;
+     // A running fade-in of the same window stops, so the two don't undo each other.
+     if (null != _showFadeTimer && window == _showFadeWindow)
+     {
+       _showFadeTimer.Invalidate();
+       _showFadeTimer = null;
+     }
 
      /** Check to see, if animation timer was spawned. If not, create and keep calling this method
      * until window is nearly transparent.
@@ -93,7 +106,7 @@ namespace Dratavo.Radium.Mac
      {
        // Each tick removes 0.1, so a fully opaque window closes after about ten ticks.
        _closeFadeTimer = NSTimer.CreateRepeatingScheduledTimer(TimeSpan.FromMilliseconds(32),
-         () => CIWindowUtility.FadeCloseWindow(_fadeWindow));
+         () => CIWindowUtility.FadeCloseWindow(_closeFadeWindow));
      }
 
      /** Decrement the window alpha value, increasing transparency.
@@ -116,9 +129,9 @@ namespace Dratavo.Radium.Mac
      /// Callback invoked when Animation is completed. Window alpha value is nearly transparent.
      /// </summary>
    static void AnimateFadeOutComplete(){
-     _fadeWindow.Close();
+     _closeFadeWindow.Close();
      // Alpha is restored after closing so the window is visible the next time it is shown.
-     _fadeWindow.AlphaValue = 1.0f;
+     _closeFadeWindow.AlphaValue = 1.0f;
    }
   }
 }

@@ -48,7 +48,7 @@ namespace Dratavo.Radium.Mac
 			_globalEventMonitor = NSEvent.AddGlobalMonitorForEventsMatchingMask( mask, GlobalEventHandler );
 
 			// Until the first event arrives, idle time is counted from setup.
-			_lastIdleTime = DateTime.Now;
+			_lastIdleTime = DateTime.UtcNow;
 
 			Logger.Debug( "Idle Detection has been initialized." );
 		}
@@ -103,7 +103,7 @@ namespace Dratavo.Radium.Mac
 
 				// Every input event moves the baseline, which is why GetIdleTime measures time
 				// since the last input.
-				_lastIdleTime = DateTime.Now;
+				_lastIdleTime = DateTime.UtcNow;
 
 				_idleState = false;
 			}
@@ -140,8 +140,9 @@ namespace Dratavo.Radium.Mac
 		/// <returns>The idle time.</returns>
 		public TimeSpan GetIdleTime()
 		{
-			// Wall-clock time is used, so a system clock change shifts the reported idle time.
-			DateTime now = DateTime.Now;
+			// UTC, so a daylight-saving change does not shift the reported idle time; setting the
+			// system clock still does.
+			DateTime now = DateTime.UtcNow;
 			return now - _lastIdleTime;
 		}
 
@@ -164,7 +165,7 @@ namespace Dratavo.Radium.Mac
 		/// </summary>
 		static readonly IdleDetection _instance = new IdleDetection();
 
-		private DateTime		_lastIdleTime = DateTime.Now;
+		private DateTime		_lastIdleTime = DateTime.UtcNow;
 
 
 		NSObject				_localEventMonitor = null;

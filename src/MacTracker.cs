@@ -29,6 +29,8 @@ namespace Dratavo.Radium.Mac
     public void Dispose()
     {
       Logger.Debug("Tracker Disposing.");
+      if (null != _webView)
+        _webView.Dispose();
       _webView = null;
     }
 

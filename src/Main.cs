@@ -381,6 +381,7 @@ namespace Dratavo.Radium.Mac
 			p.StartInfo.UseShellExecute = false;
 			p.Start();
 			p.WaitForExit();
+			p.Dispose();
 		}
 		private void ApplicationStartup()
 		{

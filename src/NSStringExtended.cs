@@ -26,8 +26,8 @@ namespace Dratavo.Radium.Mac
 		private const string NATIVEOSX_CLASS = "NativeOSX";
 
 
-		//Returns a new Rect
-		[DllImport( LIBOBJC_DYLIB, EntryPoint = "objc_msgSend" )]
+		//Returns a new Rect; a rectangle is too large to come back in registers, so it takes the stret entry
+		[DllImport( LIBOBJC_DYLIB, EntryPoint = "objc_msgSend_stret" )]
 		public static extern RectangleF IntPtr_objc_msgSend_BoundingRectWithSize( IntPtr receiver, IntPtr selector, SizeF arg1, uint arg2, IntPtr arg3, IntPtr arg4 );
 
 		#endregion

@@ -50,6 +50,8 @@ namespace Dratavo.Radium.Mac
 				// Only the preferred-name option is passed, so the name dictionary is expected to
 				// hold a single localized entry.
 				NSDictionary dictionary = new NSDictionary(IODisplayCreateInfoDictionary(displayPort, (uint)(IOGraphicsLibEnum.kIODisplayOnlyPreferredName)));
+				// The Create function's own reference is dropped; the wrapper holds one of its own.
+				dictionary.Release();
 
 				NSDictionary names = (NSDictionary)dictionary.ObjectForKey( new NSString( "DisplayProductName" ));
 				NSString found = null;

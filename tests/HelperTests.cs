@@ -49,6 +49,17 @@ namespace Dratavo.Tests
 			Assert.True(Pump(() => window.AlphaValue >= 1f, 3));
 			Pump(() => false, 0.2);
 			Assert.True(window.AlphaValue < 1.2f);
+			// A fade-out during a fade-in ends each fade: on another window, both; on the same one, the later.
+			var other = new NSWindow();
+			other.MakeKeyAndOrderFront(null);
+			window.AlphaValue = 0;
+			CIWindowUtility.FadeShowWindow(window);
+			CIWindowUtility.FadeCloseWindow(other);
+			Assert.True(Pump(() => !other.IsVisible && window.AlphaValue >= 1f, 3));
+			window.AlphaValue = 0.5f;
+			CIWindowUtility.FadeShowWindow(window);
+			CIWindowUtility.FadeCloseWindow(window);
+			Assert.True(Pump(() => !window.IsVisible, 3));
 		}
 
 		[Theory]

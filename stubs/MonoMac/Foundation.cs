@@ -68,6 +68,9 @@ namespace MonoMac.Foundation
 				handles.Remove(handle);
 		}
 
+		/// Reference counts are not kept here, so a release changes nothing.
+		public void Release() { }
+
 		public virtual void AwakeFromNib() { }
 
 		public void WillChangeValue(string key) { }
