@@ -31,7 +31,7 @@ namespace Dratavo.Radium.Mac
 		/// Declares objc_msgSend with an NSRange return so the struct result is marshalled back.
 		/// </summary>
 		[DllImport( LIBOBJC_DYLIB, EntryPoint = "objc_msgSend" )]
-		public static extern NSRange NSRange_objc_msgSend_NSString_NSAttributedString_IntPtr_out_uint_IntPtr( IntPtr receiver, IntPtr selector, IntPtr arg1, IntPtr arg2 );
+		public static extern NSRange NSRange_objc_msgSend_IntPtr_IntPtr( IntPtr receiver, IntPtr selector, IntPtr arg1, IntPtr arg2 );
 		[DllImport(LIBOBJC_DYLIB, EntryPoint="objc_msgSend")]
 		public static extern void AttributedString_initWithHTMLText( IntPtr receiver, IntPtr selector, IntPtr arg1, IntPtr arg2 );
 
@@ -65,7 +65,7 @@ namespace Dratavo.Radium.Mac
 					{
 						// Argument order follows the selector: search text first, then the
 						// attributed string.
-						range = NSAttributedStringExtended.NSRange_objc_msgSend_NSString_NSAttributedString_IntPtr_out_uint_IntPtr
+						range = NSAttributedStringExtended.NSRange_objc_msgSend_IntPtr_IntPtr
 							( attrClass.Handle, attrClassSelector.Handle, strText.Handle, attrString.Handle );
 					}
 					Dlfcn.dlclose(lib);
@@ -92,7 +92,7 @@ namespace Dratavo.Radium.Mac
 				IntPtr lib = Dlfcn.dlopen (NSAttributedStringExtended.NATIVEOSX_DYLIB, NSAttributedStringExtended.RTLD_NOW);
 				if(lib != IntPtr.Zero)
 				{
-					Class attrClass = new Class("NativeOSX");
+					Class attrClass = new Class(NSAttributedStringExtended.NATIVEOSX_CLASS);
 					Selector attrClassSelector = new Selector("initWithHTMLText:forMutableAttributedString:");
 
 					if( attrClass != null && attrClassSelector != null)

@@ -43,7 +43,7 @@ namespace Dratavo.Radium.Mac
 				IntPtr lib = Dlfcn.dlopen (NSLayoutManagerExtended.NATIVEOSX_DYLIB, NSLayoutManagerExtended.RTLD_NOW);
 				if(lib != IntPtr.Zero)
 				{
-					Class layoutMgrClass = new Class("NativeOSX");
+					Class layoutMgrClass = new Class(NSLayoutManagerExtended.NATIVEOSX_CLASS);
 					Selector layoutMgrSelector = new Selector("rectArrayForCharacterRange:withinSelectedCharacterRange:inTextContainer:rectCount:forLayoutManager:");
 
 					if( layoutMgrClass != null && layoutMgrSelector != null)

@@ -28,7 +28,7 @@ namespace Dratavo.Radium.Mac
 
 		//Returns a new Rect; a rectangle is too large to come back in registers, so it takes the stret entry
 		[DllImport( LIBOBJC_DYLIB, EntryPoint = "objc_msgSend_stret" )]
-		public static extern RectangleF IntPtr_objc_msgSend_BoundingRectWithSize( IntPtr receiver, IntPtr selector, SizeF arg1, uint arg2, IntPtr arg3, IntPtr arg4 );
+		public static extern RectangleF RectangleF_objc_msgSend_stret_BoundingRectWithSize( IntPtr receiver, IntPtr selector, SizeF arg1, uint arg2, IntPtr arg3, IntPtr arg4 );
 
 		#endregion
 
@@ -52,13 +52,13 @@ namespace Dratavo.Radium.Mac
 				IntPtr lib = Dlfcn.dlopen (NSStringExtended.NATIVEOSX_DYLIB, NSStringExtended.RTLD_NOW);
 				if(lib != IntPtr.Zero)
 				{
-					Class nativeClass = new Class("NativeOSX");
+					Class nativeClass = new Class(NSStringExtended.NATIVEOSX_CLASS);
 					Selector nativeClassSelector = new Selector("boundingRectWithSize:options:attributes:forString:");
 					
 					if( nativeClass != null && nativeClassSelector != null)
 					{
 						// The string handle goes last because the selector takes it as forString.
-						retRect = NSStringExtended.IntPtr_objc_msgSend_BoundingRectWithSize
+						retRect = NSStringExtended.RectangleF_objc_msgSend_stret_BoundingRectWithSize
 							( nativeClass.Handle, nativeClassSelector.Handle, size, (uint)options, attributes.Handle, str.Handle );
 					}
 					Dlfcn.dlclose(lib);

@@ -22,11 +22,8 @@ namespace Dratavo.Radium.Mac
 		private const string NATIVEOSX_DYLIB = "@executable_path/../MonoBundle/NativeOSX.dylib";
 		private const string NATIVEOSX_CLASS = "NativeOSX";
 
-		/// <summary>
-		/// Despite the name, this returns void and takes three object handles.
-		/// </summary>
 		[DllImport( LIBOBJC_DYLIB, EntryPoint = "objc_msgSend" )]
-		public static extern void IntPtr_objc_msgSend_NSRange_NSRange_IntPtr_out_uint_IntPtr( 
+		public static extern void void_objc_msgSend_IntPtr_IntPtr_IntPtr( 
 			IntPtr receiver, IntPtr selector, IntPtr arg1, IntPtr arg2, IntPtr arg3 );
 
 		#endregion
@@ -44,7 +41,7 @@ namespace Dratavo.Radium.Mac
 
 					if( nativeList != null && nativeSelector != null)
 					{
-						NSTableViewExtended.IntPtr_objc_msgSend_NSRange_NSRange_IntPtr_out_uint_IntPtr( 
+						NSTableViewExtended.void_objc_msgSend_IntPtr_IntPtr_IntPtr( 
 							nativeList.Handle, nativeSelector.Handle, rowIndexes.Handle, columnIndexes.Handle, tableView.Handle );
 					}
 					Dlfcn.dlclose(lib);
