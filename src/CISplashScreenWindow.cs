@@ -51,27 +51,26 @@ namespace Dratavo.Radium.Mac
 		{
 			try
 			{
-				NSScreen s = NSScreen.MainScreen;
+				NSScreen firstScreen = NSScreen.MainScreen;
 				// Starts from the main screen's number, then picks the smallest nonzero
 				// NSScreenNumber among all screens.
-				long nsSN = ((NSNumber)s.DeviceDescription.ObjectForKey(new NSString("NSScreenNumber"))).LongValue;
-				long tempSN = 0;
+				long firstScreenNumber = ((NSNumber)firstScreen.DeviceDescription.ObjectForKey(new NSString("NSScreenNumber"))).LongValue;
 
-				foreach (NSScreen ns in NSScreen.Screens)
+				foreach (NSScreen screen in NSScreen.Screens)
 				{
-					tempSN = ((NSNumber)ns.DeviceDescription.ObjectForKey(new NSString("NSScreenNumber"))).LongValue;
-					if (tempSN < nsSN && tempSN != 0)
+					long screenNumber = ((NSNumber)screen.DeviceDescription.ObjectForKey(new NSString("NSScreenNumber"))).LongValue;
+					if (screenNumber < firstScreenNumber && screenNumber != 0)
 					{
-						nsSN = tempSN;
-						s = ns;
+						firstScreenNumber = screenNumber;
+						firstScreen = screen;
 					}
 				}
 
 				RectangleF newFrame = this.Frame;
 				// Centers within VisibleFrame, so the menu bar and Dock are excluded; e.g. a
 				// 1440x877 visible area and a 400-wide window gives X = 520.
-				newFrame.X = s.VisibleFrame.X + (s.VisibleFrame.Width / 2) - (newFrame.Width / 2);
-				newFrame.Y = s.VisibleFrame.Y + (s.VisibleFrame.Height / 2) - (newFrame.Height / 2);
+				newFrame.X = firstScreen.VisibleFrame.X + (firstScreen.VisibleFrame.Width / 2) - (newFrame.Width / 2);
+				newFrame.Y = firstScreen.VisibleFrame.Y + (firstScreen.VisibleFrame.Height / 2) - (newFrame.Height / 2);
 
 				SetFrameOrigin(newFrame.Location);
 			}

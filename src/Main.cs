@@ -474,9 +474,9 @@ namespace Dratavo.Radium.Mac
 						// saved so they replay only once. With args {a} and saved {b, c}, the
 						// commands run as a, b, c. StartupArgs receives only the current args.
 						if (BaseSettings<GlobalSettings>.Instance.PreviousStartupArgs != null && BaseSettings<GlobalSettings>.Instance.PreviousStartupArgs.Count != 0){
-							var dooms = new string[BaseSettings<GlobalSettings>.Instance.PreviousStartupArgs.Count];
-							BaseSettings<GlobalSettings>.Instance.PreviousStartupArgs.CopyTo(dooms, 0);
-							argsList.AddRange(dooms);
+							var previousArgs = new string[BaseSettings<GlobalSettings>.Instance.PreviousStartupArgs.Count];
+							BaseSettings<GlobalSettings>.Instance.PreviousStartupArgs.CopyTo(previousArgs, 0);
+							argsList.AddRange(previousArgs);
 							BaseSettings<GlobalSettings>.Instance.PreviousStartupArgs.Clear();
 							BaseSettings<GlobalSettings>.Instance.Save();
 						}

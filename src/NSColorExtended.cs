@@ -22,14 +22,14 @@ namespace Dratavo.Radium.Mac
 				// or 1.0, 0.502, 0.0.
 				colorCode = UInt32.Parse(inHexCode, NumberStyles.HexNumber); 
 
-				uint redFloat 	= (colorCode & 0xFF0000) >> 0x10;
-				uint greenFloat = (colorCode & 0xFF00) >> 0x8;
-				uint blueFloat 	= (colorCode & 0xFF);
+				uint red	= (colorCode & 0xFF0000) >> 0x10;
+				uint green	= (colorCode & 0xFF00) >> 0x8;
+				uint blue	= (colorCode & 0xFF);
 
 				// return with use of NSColor
-				outColor = NSColor.FromCalibratedRgba((float) redFloat / 255.0f, 
-														 (float) greenFloat / 255.0f, 
-														 (float) blueFloat / 255.0f, alpha );
+				outColor = NSColor.FromCalibratedRgba(red / 255.0f, 
+														 green / 255.0f, 
+														 blue / 255.0f, alpha );
 			}
 			return outColor;
 		}

@@ -17,15 +17,15 @@ namespace Dratavo.Radium.Mac
 
 		public NSMenuItem AddItem( string title, Selector action, string charCode, NSImage image  )
 		{
-			NSMenuItem menu = new NSMenuItem(title, action, charCode);
+			NSMenuItem item = new NSMenuItem(title, action, charCode);
 
 			// A null image leaves the item without one.
 			if( image != null ) {
-				menu.Image = image;
+				item.Image = image;
 			}
 
-			this.AddItem( menu );
-			return menu;
+			this.AddItem( item );
+			return item;
 		}
 	}
 }
