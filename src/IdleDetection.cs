@@ -36,11 +36,11 @@ namespace Dratavo.Radium.Mac
 		{
 			// Covers clicks, mouse movement, keys and modifier changes; scroll and drag events are
 			// not in the mask and do not reset idle time.
-			var mask = (NSEventMask)( NSEventMask.LeftMouseDown | NSEventMask.LeftMouseUp |
-			                          NSEventMask.RightMouseDown | NSEventMask.RightMouseUp |
-			                          NSEventMask.MouseMoved |
-			                          NSEventMask.KeyDown | NSEventMask.KeyUp | NSEventMask.FlagsChanged |
-			                          NSEventMask.OtherMouseDown | NSEventMask.OtherMouseUp );
+			var mask = NSEventMask.LeftMouseDown | NSEventMask.LeftMouseUp |
+			           NSEventMask.RightMouseDown | NSEventMask.RightMouseUp |
+			           NSEventMask.MouseMoved |
+			           NSEventMask.KeyDown | NSEventMask.KeyUp | NSEventMask.FlagsChanged |
+			           NSEventMask.OtherMouseDown | NSEventMask.OtherMouseUp;
 
 			// The local monitor sees events while this app is active and the global one sees
 			// events sent to other apps, so together they cover both cases.

@@ -393,7 +393,7 @@ namespace Dratavo.Radium.Mac
 
 				// Shutdown and Handle return immediately. Plugins, startup commands and the main
 				// window are then never initialised.
-				switch ((RadiumAppInitializationResult)RadiumApp.Initialize(args))
+				switch (RadiumApp.Initialize(args))
 				{
 					//Continue with start up
 					case RadiumAppInitializationResult.None: break;
@@ -684,7 +684,7 @@ namespace Dratavo.Radium.Mac
 			// directly. The current call stack unwinds and the log flush above completes before
 			// the app terminates.
 			if (Current != null) {
-				((NSObject)NSApplication.SharedApplication).PerformSelector(new MonoMac.ObjCRuntime.Selector("terminate:"), (NSObject)Current, 0.0);
+				NSApplication.SharedApplication.PerformSelector(new MonoMac.ObjCRuntime.Selector("terminate:"), Current, 0.0);
 			}
 		}
 

@@ -49,13 +49,9 @@ namespace Dratavo.Radium.Mac
 
 		public static NSColor ColorFromRGBA(byte r, byte g, byte b, byte a = 255)
 		{
-			NSColor retColor = null;
-			
 			// Unlike the methods above, this uses the device colour space rather than the
 			// calibrated one.
-			retColor = NSColor.FromRgba (r / 255.0f, g / 255.0f, b / 255.0f, a / 255.0f);
-			
-			return retColor;
+			return NSColor.FromRgba (r / 255.0f, g / 255.0f, b / 255.0f, a / 255.0f);
 		}
 
 	}

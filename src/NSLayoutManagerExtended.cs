@@ -61,8 +61,7 @@ namespace Dratavo.Radium.Mac
 							NSValue[] values = NSArray.ArrayFromHandle<NSValue>(ptrToArray);
 							
 							// convert our NSValue array to a RectangleF array
-							rects = values.ToList().ConvertAll(
-								new Converter<NSValue, RectangleF>(input => {return input.RectangleFValue;})).ToArray();
+							rects = values.ToList().ConvertAll(input => input.RectangleFValue).ToArray();
 
 							// update our count
 							rectCount = (uint)rects.Count();

@@ -49,19 +49,17 @@ namespace Dratavo.Radium.Mac
 				uint displayPort = CGDisplayIOServicePort(number.UInt32Value);
 				// Only the preferred-name option is passed, so the name dictionary is expected to
 				// hold a single localized entry.
-				NSDictionary dictionary = new NSDictionary(IODisplayCreateInfoDictionary(displayPort, (uint)(IOGraphicsLibEnum.kIODisplayOnlyPreferredName)));
+				NSDictionary dictionary = new NSDictionary(IODisplayCreateInfoDictionary(displayPort, (uint)IOGraphicsLibEnum.kIODisplayOnlyPreferredName));
 				// The Create function's own reference is dropped; the wrapper holds one of its own.
 				dictionary.Release();
 
 				NSDictionary names = (NSDictionary)dictionary.ObjectForKey( new NSString( "DisplayProductName" ));
-				NSString found = null;
 				// An empty name dictionary falls through to "Unknown" rather than throwing.
 				if(names.Count > 0)
 				{
 					// The first key is taken, so with several localizations the chosen name
 					// depends on dictionary key order.
-					found = (NSString)names.ObjectForKey(names.Keys[0]);
-					return found.ToString();
+					return ((NSString)names.ObjectForKey(names.Keys[0])).ToString();
 				}
 			}
 			catch(Exception exn)
