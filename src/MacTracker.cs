@@ -19,7 +19,7 @@ namespace Dratavo.Radium.Mac
     public MacTracker()
     {
       // Zero-sized view that is never added to a window; it only loads the page in the background.
-      _webView = new WebView(new System.Drawing.RectangleF(0, 0, 0, 0), "webView", "webViewGroup");  
+      _webView = new WebView(System.Drawing.RectangleF.Empty, "webView", "webViewGroup");  
       _webView.OnFinishedLoading += (sender, e) => 
       {
         Logger.Debug("webview finished loading.");

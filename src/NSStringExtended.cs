@@ -45,7 +45,7 @@ namespace Dratavo.Radium.Mac
 		public static RectangleF BoundingRectWithSize( NSString str, SizeF size, NSStringDrawingOptions options, NSDictionary attributes)
 		{
 			// A zero rectangle is returned when the native call cannot be made.
-			RectangleF retRect = new RectangleF(0.0f, 0.0f, 0.0f, 0.0f);
+			RectangleF retRect = RectangleF.Empty;
 			
 			try 
 			{
