@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading;
 using Dratavo.Radium;
 using Dratavo.Radium.Mac;
@@ -43,6 +44,34 @@ namespace Dratavo.Tests
 			Assert.Equal(new[] { "first", "second" }, ran);
 			tasks.RegisterTask(() => { throw new InvalidOperationException(); }, 0, TimeSpan.Zero, () => true);
 			Assert.Throws<InvalidOperationException>(() => tasks.RunDueTasks(now.AddSeconds(3.5)));
+		}
+
+		[Fact]
+		public void ATickThatAsksForTheShutdownRunsNoFurtherTask()
+		{
+			Init();
+			var tasks = new MacPeriodicTaskImplementation();
+			string path = Path.Combine(RadiumApp.DataPath, "GameCache");
+			Directory.CreateDirectory(RadiumApp.DataPath);
+			File.WriteAllText(path, "Example Game");
+			Serve("client/version", "1.0.1");
+			Serve("gamecache", "Example Game\nSecond Game");
+			int requests = 0;
+			EventHandler onShutdownRequested = (sender, e) => requests++;
+			RadiumApp.ShutdownRequested += onShutdownRequested;
+			try
+			{
+				tasks.RunDueTasks(DateTime.UtcNow.AddHours(1.01));
+				Assert.Equal(1, requests);
+				Assert.Equal("Example Game", File.ReadAllText(path));
+				Assert.DoesNotContain("GET /gamecache", Output);
+			}
+			finally
+			{
+				RadiumApp.ShutdownRequested -= onShutdownRequested;
+				Serve("client/version", "1.0.0");
+				Serve("gamecache", "Example Game");
+			}
 		}
 
 		[Fact]

@@ -52,7 +52,8 @@ namespace Dratavo.Radium
 		}
 
 		/// <summary>
-		/// Runs the due tasks in order; an exception is not caught here.
+		/// Runs the due tasks in order, and none after a task has asked for the shutdown; an
+		/// exception is not caught here.
 		/// </summary>
 		public void RunDueTasks(DateTime now)
 		{
@@ -63,9 +64,19 @@ namespace Dratavo.Radium
 				// Kept on its own schedule, so a tick a little early skips nothing.
 				due.ForEach(t => t.Due = t.Due + t.Interval > now ? t.Due + t.Interval : now + t.Interval);
 			}
-			foreach (PeriodicTask task in due.Where(t => t.Condition()))
+			bool shutdownRequested = false;
+			EventHandler onShutdownRequested = (sender, e) => shutdownRequested = true;
+			RadiumApp.ShutdownRequested += onShutdownRequested;
+			try
 			{
-				task.Action();
+				foreach (PeriodicTask task in due.TakeWhile(t => !shutdownRequested).Where(t => t.Condition()))
+				{
+					task.Action();
+				}
+			}
+			finally
+			{
+				RadiumApp.ShutdownRequested -= onShutdownRequested;
 			}
 		}
 
